@@ -87,4 +87,18 @@ namespace Mobile_911_Bridge_Outbound.PelnoviaServiceReference {
         [System.Runtime.Serialization.EnumMemberAttribute()]
         Standby = 2,
     }
+    
+    [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "4.0.0.0")]
+    [System.Runtime.Serialization.DataContractAttribute(Name="healthResponseType", Namespace="http://schemas.datacontract.org/2004/07/Mobile911.Server")]
+    public enum healthResponseType : int {
+        
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        Error = 0,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        OK = 1,
+        
+        [System.Runtime.Serialization.EnumMemberAttribute()]
+        Standby = 2,
+    }
 }

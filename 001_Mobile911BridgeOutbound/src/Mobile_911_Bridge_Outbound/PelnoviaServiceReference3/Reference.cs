@@ -3,7 +3,6 @@ namespace Mobile_911_Bridge_Outbound.PelnoviaServiceReference3 {
     using System;
     
     
-    [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "4.0.0.0")]
     [System.Runtime.Serialization.DataContractAttribute(Name="errorType", Namespace="http://schemas.datacontract.org/2004/07/Pelnovia.Models")]
     public enum errorType : int {
@@ -18,7 +17,6 @@ namespace Mobile_911_Bridge_Outbound.PelnoviaServiceReference3 {
         Standby = 2,
     }
     
-    [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.Runtime.Serialization", "4.0.0.0")]
     [System.Runtime.Serialization.DataContractAttribute(Name="healthResponseType", Namespace="http://schemas.datacontract.org/2004/07/Pelnovia.Models")]
     public enum healthResponseType : int {
@@ -60,7 +58,6 @@ namespace Mobile_911_Bridge_Outbound.PelnoviaServiceReference3 {
         void SendRefreshRequest(string system);
     }
     
-    [System.Diagnostics.DebuggerStepThroughAttribute()]
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     public interface IPelnoviaServer3Channel : Mobile_911_Bridge_Outbound.PelnoviaServiceReference3.IPelnoviaServer3, System.ServiceModel.IClientChannel {
     }
@@ -76,7 +73,8 @@ namespace Mobile_911_Bridge_Outbound.PelnoviaServiceReference3 {
                     this.Close();
                 }
                 catch {
-                    this.Abort();
+                    // Mono's Abort builds the channel that failed to build, and throws again.
+                    try { this.Abort(); } catch { }
                 }
             }
             else {
