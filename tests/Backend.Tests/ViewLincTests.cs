@@ -32,6 +32,7 @@ namespace Backend.Tests
             public volatile string Events = "[]";
             public readonly ConcurrentQueue<string> Posts = new ConcurrentQueue<string>();
             private readonly HttpListener _listener = new HttpListener();
+            private volatile bool _running = true;
 
             public ViewLincDouble()
             {
@@ -39,7 +40,8 @@ namespace Backend.Tests
                 _listener.Start();
                 new Thread(() =>
                 {
-                    while (_listener.IsListening)
+                    // Mono's IsListening stays true after Close.
+                    while (_running)
                     {
                         try
                         {
@@ -60,7 +62,11 @@ namespace Backend.Tests
                 }) { IsBackground = true }.Start();
             }
 
-            public void Dispose() => _listener.Close();
+            public void Dispose()
+            {
+                _running = false;
+                _listener.Close();
+            }
         }
 
         private static string[] Entries()
