@@ -5,6 +5,7 @@ using System.Linq;
 using System.ServiceModel;
 using System.Threading;
 using Mobile_911_Bridge;
+using Mobile_911_Bridge_Inbound;
 using Xunit;
 using Program = Mobile_911_Bridge_Inbound.Program;
 
@@ -104,6 +105,15 @@ namespace Backend.Tests
                 Assert.True(WaitFor(() => server.Calls.Any(), 20));
                 Assert.Equal(new[] { "SendHealthResponse|A1|Error|STOPPED|" + Program.SystemName }, server.Calls);
             }
+        }
+
+        [Fact]
+        public void ThirdAttemptWithoutSecondaryFailsWithoutThrowing()
+        {
+            string errorMsg;
+            // On RequestHealth's pool thread, a throw here would end the whole service.
+            Assert.False(PelnoviaService3Helper.SendHealthResponse("A1", Mobile_911_Bridge_Inbound.PelnoviaServiceReference3.healthResponseType.Error, "STOPPED", PelnoviaService3Helper.Attempt.Third, out errorMsg));
+            Assert.NotEmpty(errorMsg);
         }
 
         [Fact]

@@ -62,8 +62,19 @@ namespace Mobile_911_Bridge_Inbound.PelnoviaServiceReference3
 
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
     [System.Diagnostics.DebuggerStepThroughAttribute()]
-    public class PelnoviaServer3Client : System.ServiceModel.ClientBase<IPelnoviaServer3>, IPelnoviaServer3 
+    public class PelnoviaServer3Client : System.ServiceModel.ClientBase<IPelnoviaServer3>, System.IDisposable, IPelnoviaServer3 
     {
+        void System.IDisposable.Dispose() {
+            // Mono's Close and Abort build the channel that failed to build (no secondary server
+            // configured), and throw again.
+            try {
+                this.Close();
+            }
+            catch {
+                try { this.Abort(); } catch { }
+            }
+        }
+
         public PelnoviaServer3Client() {
         }
 
