@@ -65,9 +65,8 @@ namespace viewLinc_Bridge
 
         /// <summary>
         /// Returns true only when this event lacks a timestamp that the candidate has, so the
-        /// candidate clears or acknowledges this alarm. Null or empty on this side counts as
-        /// missing, as does the literal text "null"; the candidate side checks only for null or
-        /// empty.
+        /// candidate clears or acknowledges this alarm. Null, empty or the literal text "null" counts
+        /// as missing on both sides.
         /// </summary>
         public bool IsStateUpdate(ViewLincEvent candidate)
         {
@@ -75,14 +74,14 @@ namespace viewLinc_Bridge
             // clear was found.
             if (string.IsNullOrEmpty(this.when_off) || this.when_off=="null")
             {
-                if(!string.IsNullOrEmpty(candidate.when_off)){
+                if(!string.IsNullOrEmpty(candidate.when_off) && candidate.when_off != "null"){
                    return true;
                 }
 
             }
             if (string.IsNullOrEmpty(this.when_ack) || this.when_ack == "null")
             {
-                if (!string.IsNullOrEmpty(candidate.when_ack))
+                if (!string.IsNullOrEmpty(candidate.when_ack) && candidate.when_ack != "null")
                 {
                     return true;
                 }

@@ -117,9 +117,10 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void HostServiceAnswersOverHttpFromConfiguration()
+        public void HostServiceAnswersOverHttpFromConfigurationAndLogsAFailedOpen()
         {
             Mobile911BridgeWCFHostService host = new Mobile911BridgeWCFHostService();
+            EventLog log = Program.EventLog;
             OutboundTests.Run(host, "OnStart", new object[] { new string[0] });
             try
             {
@@ -132,9 +133,15 @@ namespace Backend.Tests
                     return system != null;
                 }, 20));
                 Assert.Equal(Program.SystemName, system);
+
+                // A second host cannot open the address that the first holds.
+                Program.EventLog = ViewLincTests.LocalLog(log.Source);
+                OutboundTests.Run(new Mobile911BridgeWCFHostService(), "OnStart", new object[] { new string[0] });
+                Assert.True(WaitFor(() => ViewLincTests.Entries().Any(e => e.Contains("Mobile911BridgeWCFHostService could not open its endpoints")), 20));
             }
             finally
             {
+                Program.EventLog = log;
                 OutboundTests.Run(host, "OnStop");
             }
         }

@@ -35,7 +35,7 @@ namespace Backend.Tests
         [InlineData("<healthResponse><address>A1</address><status>RUNNING</status><type>OK</type></healthResponse>", "SendHealthResponse|A1|OK|RUNNING|")]
         [InlineData("<reportResponse><address>A1</address><body>Rows</body><reportNumber>4</reportNumber><itemNumber>2</itemNumber><itemCount>3</itemCount></reportResponse>", "SendReportResponse|A1|4|2|3|Rows|")]
         [InlineData(Refresh, "SendRefreshRequest|")]
-        [InlineData("<testServer></testServer>", null)]
+        [InlineData("<testServer/>", null)]
         public void EachRequestReachesTheServer(string request, string call)
         {
             using (ServerDouble server = new ServerDouble())
@@ -49,7 +49,6 @@ namespace Backend.Tests
         [Theory]
         [InlineData("", "The request appears empty")]
         [InlineData(" \0\0", "The request appears empty")]
-        [InlineData("<testServer/>", "The request could not be parsed.")]
         [InlineData("not xml", "The request could not be parsed.")]
         [InlineData("<unknown>1</unknown>", "The request is not recognized")]
         [InlineData("<eventMessage><address>A1</address></eventMessage>", "The element id is required")]

@@ -69,7 +69,12 @@ namespace Backend.Tests
             }
         }
 
-        private static string[] Entries()
+        /// <summary>
+        /// An event log that Mono writes as files under LogDirectory.
+        /// </summary>
+        internal static EventLog LocalLog(string source) => new EventLog { Source = source };
+
+        internal static string[] Entries()
         {
             string folder = Path.Combine(LogDirectory, "Application");
             return Directory.Exists(folder) ? Directory.GetFiles(folder, "*.log").Select(File.ReadAllText).ToArray() : new string[0];
@@ -79,6 +84,7 @@ namespace Backend.Tests
         [InlineData(null, null, "2026-12-14 02:00", null, true)]
         [InlineData("2026-12-14 02:00", null, "2026-12-14 02:00", "2026-12-14 02:05", true)]
         [InlineData("null", "null", "2026-12-14 02:00", null, true)]
+        [InlineData("null", "null", "null", "null", false)]
         [InlineData(null, null, null, "", false)]
         [InlineData("2026-12-14 02:00", "2026-12-14 02:05", "2026-12-14 02:00", "2026-12-14 02:05", false)]
         public void IsStateUpdateSeesAClearOrAnAck(string knownOff, string knownAck, string candidateOff, string candidateAck, bool update)

@@ -86,10 +86,8 @@ namespace Mobile_911_Bridge
                 return _errorEmpty;
 
             XElement requestXML;
-            // IsEmpty is true only for the self-closing form. "<testServer/>" is therefore
-            // rejected, while "<testServer></testServer>" is accepted, even though those two
-            // requests need no child elements.
-            if (!TryParse(request, out requestXML) || requestXML.IsEmpty)
+            // The self-closing form "<testServer/>" is accepted like "<testServer></testServer>".
+            if (!TryParse(request, out requestXML))
                 return _errorParsing;
 
             string response;

@@ -313,6 +313,17 @@ namespace Mobile_911_Bridge
 
                     return;
                 };
+            // A host that could not be built or opened leaves no endpoints, so the error is logged
+            // and the service stops.
+            _worker.RunWorkerCompleted += (o, e) =>
+                {
+                    if (e.Error != null)
+                    {
+                        Program.EventLog.WriteEntry("Mobile911BridgeWCFHostService could not open its endpoints - " + e.Error.Message, EventLogEntryType.Error);
+                        serviceHost = null;
+                        Stop();
+                    }
+                };
             _worker.RunWorkerAsync();
         }
 
@@ -322,7 +333,11 @@ namespace Mobile_911_Bridge
         /// </summary>
         protected override void OnStop()
         {
-            // Null if start never created the host; then nothing is closed and nothing is logged.
+            // A start still opening the host is waited for, so that its host is closed too.
+            while (_worker != null && _worker.IsBusy) { Thread.Sleep(100); }
+
+            // Null if start never created or could not open the host; then nothing is closed and
+            // nothing is logged.
             if (serviceHost != null)
             {
                 serviceHost.Close();

@@ -67,10 +67,10 @@ namespace Mobile_911_Bridge_Inbound
                             // empty.
                             if (response.Endpoints.Count() > 0)
                             {
-                                // Taking the lowest URI keeps the choice the same across
+                                // Taking the lowest URI text keeps the choice the same across
                                 // rediscoveries when several servers answer, instead of depending
                                 // on reply order.
-                                DiscoveredEndpoint = response.Endpoints.OrderBy(e => e.Address.Uri).FirstOrDefault().Address;
+                                DiscoveredEndpoint = response.Endpoints.OrderBy(e => e.Address.Uri.ToString()).FirstOrDefault().Address;
                                 Program.EventLog.WriteEntry("A Mobile-911 V2.03 server was discovered at " + DiscoveredEndpoint.ToString(), EventLogEntryType.Information);
                             }
                             else

@@ -65,8 +65,9 @@ namespace Mobile_911_Bridge_Inbound.PelnoviaServiceReference3
     public class PelnoviaServer3Client : System.ServiceModel.ClientBase<IPelnoviaServer3>, System.IDisposable, IPelnoviaServer3 
     {
         void System.IDisposable.Dispose() {
-            // Mono's Close and Abort build the channel that failed to build (no secondary server
-            // configured), and throw again.
+            // Close throws on a channel that a failed call or Open faulted, and Mono's Close and
+            // Abort build the channel that failed to build (no secondary server configured), and
+            // throw again. Either way the client is aborted and nothing leaves the using block.
             try {
                 this.Close();
             }
