@@ -351,8 +351,8 @@ namespace Mobile_911_Bridge
         {
             string errorMsg;
 
-            // Request refresh and test server take no arguments from the request, so any non-empty
-            // root with the right name is enough.
+            // Request refresh and test server take no arguments from the request, so any root with
+            // the right name is enough, self-closing or not.
             if (!PelnoviaService3Helper.SendRefreshRequest(PelnoviaService3Helper.Attempt.First, out errorMsg))
                 if (!PelnoviaService3Helper.SendRefreshRequest(PelnoviaService3Helper.Attempt.Second, out errorMsg))
                     if (!PelnoviaService3Helper.SendRefreshRequest(PelnoviaService3Helper.Attempt.Third, out errorMsg))
