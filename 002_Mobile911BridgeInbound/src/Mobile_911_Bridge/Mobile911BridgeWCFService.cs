@@ -259,10 +259,7 @@ namespace Mobile_911_Bridge
         /// <returns>String detailing the module's name, type, and peerGroup</returns>
         public ModuleInfo GetModuleInfo()
         {
-            // Built the same way as Program.SystemName, so it matches the system name sent on
-            // outbound calls.
-            ModuleInfo modInfo = new ModuleInfo("Mobile911", "Default", Environment.MachineName + "V7");
-            return modInfo;
+            return new ModuleInfo("Mobile911", "Default", Program.SystemName);
         }
     }
     #endregion
