@@ -289,11 +289,6 @@ namespace Mobile_911_Bridge
         /// </summary>
         protected override void OnStart(string[] args)
         {
-            if (_worker != null)
-            {
-                _worker = null;
-            }
-
             _worker = new BackgroundWorker();
             // The host opens on a worker thread, so OnStart returns before the endpoints are
             // listening.
@@ -307,8 +302,6 @@ namespace Mobile_911_Bridge
                     // application configuration.
                     serviceHost = new ServiceHost(typeof(Mobile911BridgeWCFService));
                     serviceHost.Open();
-
-                    return;
                 };
             // A host that could not be built or opened leaves no endpoints, so the error is logged
             // and the service stops.
