@@ -158,8 +158,8 @@ namespace Mobile_911_Bridge_Outbound
             // Try a configured server
             switch (attempt)
             {
-                case (Attempt.First):
-                case (Attempt.Second):
+                case Attempt.First:
+                case Attempt.Second:
                     // Primary gets two of the three tries.
                     return new EndpointAddress(Program.CurrentSettings.PrimaryURI);
 
