@@ -58,8 +58,7 @@ namespace viewLinc_Bridge
             using (StringWriter sw = new StringWriter())
             {
                 xs.Serialize(sw, this);
-                XElement item = XElement.Parse(sw.ToString());
-                return item.ToString();
+                return XElement.Parse(sw.ToString()).ToString();
             }
         }
 
